@@ -286,7 +286,7 @@ namespace ManagedSetupUI
         /// Logs the exception, reports the UI error, then ends setup with error status, in that
         /// order on the worker queue.
         /// </summary>
-        public void HandleUIError(Exception e, string errorLogMsg)
+        public void HandleUIError(Exception e, string errorLogMsg = null)
         {
             if (!m_isInitialized) { throw new InvalidOperationException(); }
 
@@ -712,6 +712,7 @@ namespace ManagedSetupUI
         string m_productSetupActionText;
 
         UIMTAInterfaceQueue m_MTAInterfaceQueue;
+        SetupDlg m_setupDlg;
         bool m_shouldDisplayRemoveUserSettingsOption = true;
         bool m_shouldDisplayUninstallOptions = true;
 

@@ -30,6 +30,11 @@ namespace ManagedSetupUI.Audio
         private ProgressTickManager m_progressTickManager;
 
         /// <summary>
+        /// Plays the self-voicing clips and texts of the dialogs.
+        /// </summary>
+        private SelfVoicingManager m_selfVoicingManager = new SelfVoicingManager();
+
+        /// <summary>
         /// Helps to play SAPI audio.
         /// </summary>
         private SpeechSynthesizer m_synthesizer;
@@ -57,6 +62,8 @@ namespace ManagedSetupUI.Audio
         public void Initialize(IMTAInterfaceQueueLogging mtaInterfaceQueueLogging, string audioFilesDirectory)
         {
             m_mtaInterfaceQueueLogging = mtaInterfaceQueueLogging;
+
+            m_selfVoicingManager.Initialize(mtaInterfaceQueueLogging, audioFilesDirectory);
 
             try
             {
@@ -112,6 +119,8 @@ namespace ManagedSetupUI.Audio
                 m_progressTickManager.Uninitialize();
                 m_progressTickManager = null;
             }
+
+            m_selfVoicingManager.Uninitialize();
 
             m_mtaInterfaceQueueLogging = null;
             // The synthesizer is not released here; only Dispose frees it.
@@ -228,6 +237,34 @@ namespace ManagedSetupUI.Audio
             }
 
             m_progressTickManager.SetAudioFileDirectory(audioFileDirectory);
+            m_selfVoicingManager.SetAudioFileDirectory(audioFileDirectory);
+        }
+
+        /// <summary>
+        /// Raised when self-voicing should start or stop speaking, as a screen reader stops or
+        /// starts.
+        /// </summary>
+        public event SelfVoicingManager.ShouldSpeakStateHandler SelfVoicingShouldSpeakStateChangedEvent
+        {
+            add { m_selfVoicingManager.ShouldSpeakStateChangedEvent += value; }
+            remove { m_selfVoicingManager.ShouldSpeakStateChangedEvent -= value; }
+        }
+
+        /// <summary>
+        /// Queues self-voicing jobs to be spoken in order.
+        /// </summary>
+        /// <param name="selfVoicingJobs">Jobs to speak.</param>
+        public void AddSelfVoicingJobs(params SelfVoicingJob[] selfVoicingJobs)
+        {
+            m_selfVoicingManager.AddSelfVoicingJobs(selfVoicingJobs);
+        }
+
+        /// <summary>
+        /// Stops the self-voicing audio and drops the queued jobs.
+        /// </summary>
+        public void StopPlayingSelfVoicingAudio()
+        {
+            m_selfVoicingManager.StopPlayingSelfVoicingAudio();
         }
 
         /// <summary>
@@ -331,6 +368,8 @@ namespace ManagedSetupUI.Audio
             {
                 m_synthesizer.Dispose();
             }
+
+            m_selfVoicingManager.Dispose();
 
             // There is no finalizer here, so this only skips finalization for any derived type.
             GC.SuppressFinalize(this);

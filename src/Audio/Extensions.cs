@@ -45,7 +45,7 @@ namespace ManagedSetupUI.Audio
         /// If the method is not static, these parameters should be instance data for the method.</param>
         /// <param name="parameters">An array of method parameter objects.</param>
         /// <returns>The object that the method returns.</returns>
-        public static object Invoke(this System.Type type, string method, object instance, object[] parameters)
+        public static object Invoke(this System.Type type, string method, object instance, params object[] parameters)
         {
             // A null instance selects static lookup and any other value selects instance lookup,
             // so a non-public instance method can never be reached by passing null. An unmatched
@@ -63,7 +63,7 @@ namespace ManagedSetupUI.Audio
         /// <param name="name">The qualified name of the assembly instance.</param>
         /// <param name="parameters">An array of method parameter objects.</param>
         /// <returns>An instance of the object that the method returns.</returns>
-        public static object CreateInstance(this Assembly assembly, string name, object[] parameters)
+        public static object CreateInstance(this Assembly assembly, string name, params object[] parameters)
         {
             // The second argument makes the type name match case-insensitively, and only
             // non-public constructors are considered. The parameters array picks the constructor

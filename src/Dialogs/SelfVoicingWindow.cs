@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.ComponentModel;
-using LocalizerNative;
 using ManagedSetupUI.Audio;
 
 namespace ManagedSetupUI.Dialogs

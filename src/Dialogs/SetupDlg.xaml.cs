@@ -545,7 +545,7 @@ namespace ManagedSetupUI.Dialogs
                         messageTypeElementId = SelfVoicingElementId.ProductInstallWelcomeText;
                         // The install welcome instruction depends on whether the license section
                         // was shown by InitLicenseSetupDlg.
-                        instructionElementId = LicenseAgreementSection.IsVisible ? SelfVoicingElementId.LicenseAgreementInstructText : SelfVoicingElementId.BeginInstructText;
+                        instructionElementId = LicenseAgreementSection.IsVisible ? SelfVoicingElementId.LicenseBeginInstructText : SelfVoicingElementId.BeginInstructText;
                     }
                     else if (m_displayState == UIDisplayState.DisplayStateProgress)
                     {
@@ -919,7 +919,6 @@ namespace ManagedSetupUI.Dialogs
         private void OptionsButtonOnClick(object sender, RoutedEventArgs routedEventArgs)
         {
             OptionsDlg optionsDlg = new OptionsDlg(m_useLargeFont,
-                                                   m_audioManager,
                                                    m_supportedLanguages,
                                                    m_selectedLanguages,
                                                    m_defaultLanguage,
@@ -1099,7 +1098,7 @@ namespace ManagedSetupUI.Dialogs
             }
             
             // messageTypeElementId remains Unknown for any action outside the four handled ones.
-            MessageDlg messageDlg = new MessageDlg(Title, messageTypeElementId, m_audioManager, m_useLargeFont, m_mtaInterfaceQueue);
+            MessageDlg messageDlg = new MessageDlg(Title, m_useLargeFont, m_mtaInterfaceQueue, m_audioManager);
 
             messageDlg.Owner = window;
             messageDlg.InitCancelDlg();
@@ -1188,9 +1187,9 @@ namespace ManagedSetupUI.Dialogs
             // Voiced as "Close" only after SetupComplete records one of these states. Until then
             // the default value falls through to "Cancel".
             switch (m_setupCompleteState) {
-            case UISetupState.UISetupStateCanceled:
+            case UISetupState.UISetupStateCancelled:
             case UISetupState.UISetupStateComplete:
-            case UISetupState.UISetupStateError:
+            case UISetupState.UISetupStateFailed:
                 return SelfVoicingElementId.CloseButton;
             default:
                 break;
