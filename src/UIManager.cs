@@ -257,10 +257,12 @@ namespace ManagedSetupUI
                     break;
             }
 
-            // EndSetup is queued only for cancel or error. A normal completion leaves the engine
-            // to finish on its own. Because m_completionStatus is never reset, once cancel or
-            // error is recorded, every later call that reaches this check queues EndSetup again.
-            if (m_completionStatus != EndSetupStatus.EndSetupStatusDefault)
+            // EndSetup is queued only for cancel or error. A normal completion, or a state before
+            // the end, leaves the engine to go on. Because m_completionStatus is never reset, once
+            // cancel or error is recorded, every later call that reaches this check queues
+            // EndSetup again.
+            if (m_completionStatus == EndSetupStatus.EndSetupStatusCancel ||
+                m_completionStatus == EndSetupStatus.EndSetupStatusError)
             {
                 m_MTAInterfaceQueue.EndSetup(m_completionStatus);
             }
