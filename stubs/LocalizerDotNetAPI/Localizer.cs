@@ -15,8 +15,6 @@ namespace LocalizerDotNetAPI
     public static class Localizer
     {
         private static readonly object m_lock = new object();
-        private static bool m_loadWithLocalizerDLLDirectorySearchPath;
-        private static string m_localizerDLLDirectory;
         private static string m_messageDomain;
         private static string m_messageDomainDirectory;
         private static CultureInfo m_culture;
@@ -41,17 +39,15 @@ namespace LocalizerDotNetAPI
         }
 
         /// <summary>
-        /// The native library loads its catalogs from its own folder when this is set; the
-        /// stand-in keeps the setting and loads catalogs from the message domain's folder.
+        /// These two tell the native library where its DLLs are found. The stand-in has no native
+        /// DLL to load, and reads its catalogs from the message domain's folder.
         /// </summary>
         public static void SetLoadWithLocalizerDLLDirectorySearchPath(bool loadWithLocalizerDLLDirectorySearchPath)
         {
-            m_loadWithLocalizerDLLDirectorySearchPath = loadWithLocalizerDLLDirectorySearchPath;
         }
 
         public static void SetLocalizerDLLDirectory(string directory)
         {
-            m_localizerDLLDirectory = directory;
         }
 
         public static void SetDefaultMessageDomain(string domain, string directory)
@@ -82,19 +78,13 @@ namespace LocalizerDotNetAPI
 
         private static void LoadCatalog()
         {
-            string directory = m_messageDomainDirectory;
-            if (string.IsNullOrEmpty(directory) && m_loadWithLocalizerDLLDirectorySearchPath)
-            {
-                directory = m_localizerDLLDirectory;
-            }
-
-            if (m_culture == null || string.IsNullOrEmpty(m_messageDomain) || string.IsNullOrEmpty(directory))
+            if (m_culture == null || string.IsNullOrEmpty(m_messageDomain) || string.IsNullOrEmpty(m_messageDomainDirectory))
             {
                 m_catalog = null;
                 return;
             }
 
-            m_catalog = new Catalog(m_messageDomain, directory, m_culture);
+            m_catalog = new Catalog(m_messageDomain, m_messageDomainDirectory, m_culture);
         }
     }
 }
