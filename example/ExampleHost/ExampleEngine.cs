@@ -20,6 +20,7 @@ namespace ExampleHost
         private readonly ManualResetEvent m_resumeEvent = new ManualResetEvent(true);
         private readonly AutoResetEvent m_rebootHandledEvent = new AutoResetEvent(false);
         private volatile bool m_isCancelled;
+        private volatile bool m_isStarted;
 
         public ExampleEngine(IStandardUI ui, string outcome)
         {
@@ -56,14 +57,15 @@ namespace ExampleHost
                               setupHWND, setupAction, isUpgrade, removeShared, removeUserSettings, supportedSetupLanguages,
                               selectedSetupLanguages, isVersion2Selected, isVersion1Selected, isSilentMigrationSelected);
 
+            m_isStarted = true;
             Thread setupThread = new Thread(RunSetup);
             setupThread.IsBackground = true;
             setupThread.Start();
         }
 
         /// <summary>
-        /// Cancel stops the setup; UIOnly, after Help or More Help, ends the run; any other status
-        /// is only printed.
+        /// Cancel stops the setup, or before StartSetup is answered at once with the Cancelled state;
+        /// UIOnly, after Help or More Help, ends the run; any other status is only printed.
         /// </summary>
         public void EndSetup(EndSetupStatus status)
         {
@@ -71,6 +73,14 @@ namespace ExampleHost
 
             if (status == EndSetupStatus.EndSetupStatusCancel)
             {
+                // The UI sends EndSetup(Cancel) again when it records the Cancelled state, so only
+                // the first cancel before StartSetup is answered.
+                if (!m_isStarted && !m_isCancelled)
+                {
+                    Thread cancelThread = new Thread(RunCancel);
+                    cancelThread.IsBackground = true;
+                    cancelThread.Start();
+                }
                 m_isCancelled = true;
             }
             else if (status == EndSetupStatus.EndSetupStatusUIOnly)
@@ -129,8 +139,7 @@ namespace ExampleHost
 
             if (m_isCancelled)
             {
-                m_ui.OnStateChange(UISetupState.UISetupStateCancelled, true);
-                m_ui.OnComplete();
+                RunCancel();
                 return;
             }
 
@@ -158,6 +167,12 @@ namespace ExampleHost
                     break;
             }
 
+            m_ui.OnComplete();
+        }
+
+        private void RunCancel()
+        {
+            m_ui.OnStateChange(UISetupState.UISetupStateCancelled, true);
             m_ui.OnComplete();
         }
     }

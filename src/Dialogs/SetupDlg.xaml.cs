@@ -588,9 +588,6 @@ namespace ManagedSetupUI.Dialogs
                         new SelfVoicingJob(footerText)
                     };
                 }
-                // Repair, uninstall and layout list no CompleteWithMessage or
-                // CompleteWithActivation branch, so those states end in the throw below for these
-                // actions.
                 case StandardSetupAction.StandardSetupActionRepair:
                 {
                     SelfVoicingElementId messageTypeElementId = SelfVoicingElementId.Unknown;
@@ -614,6 +611,15 @@ namespace ManagedSetupUI.Dialogs
                     else if (m_displayState == UIDisplayState.DisplayStateComplete)
                     {
                         messageTypeElementId = SelfVoicingElementId.ProductRepairCompleteText;
+                    }
+                    else if (m_displayState == UIDisplayState.DisplayStateCompleteWithMessage)
+                    {
+                        messageTypeElementId = SelfVoicingElementId.ProductRepairCompleteText;
+                        footerText           = ErrorSection.StatusTextBlock.Text;
+                    }
+                    else if (m_displayState == UIDisplayState.DisplayStateCompleteWithActivation)
+                    {
+                        messageTypeElementId = SelfVoicingElementId.ProductInstallCompleteWithActivationText;
                     }
                     else if (m_displayState == UIDisplayState.DisplayStateError)
                     {
@@ -666,6 +672,15 @@ namespace ManagedSetupUI.Dialogs
                     {
                         messageTypeElementId = SelfVoicingElementId.ProductUninstallCompleteText;
                     }
+                    else if (m_displayState == UIDisplayState.DisplayStateCompleteWithMessage)
+                    {
+                        messageTypeElementId = SelfVoicingElementId.ProductUninstallCompleteText;
+                        footerText           = ErrorSection.StatusTextBlock.Text;
+                    }
+                    else if (m_displayState == UIDisplayState.DisplayStateCompleteWithActivation)
+                    {
+                        messageTypeElementId = SelfVoicingElementId.ProductInstallCompleteWithActivationText;
+                    }
                     else if (m_displayState == UIDisplayState.DisplayStateError)
                     {
                         messageTypeElementId = SelfVoicingElementId.ProductUninstallErrorText;
@@ -706,6 +721,15 @@ namespace ManagedSetupUI.Dialogs
                     else if (m_displayState == UIDisplayState.DisplayStateComplete)
                     {
                         messageTypeElementId = SelfVoicingElementId.ProductLayoutCompleteText;
+                    }
+                    else if (m_displayState == UIDisplayState.DisplayStateCompleteWithMessage)
+                    {
+                        messageTypeElementId = SelfVoicingElementId.ProductLayoutCompleteText;
+                        footerText           = ErrorSection.StatusTextBlock.Text;
+                    }
+                    else if (m_displayState == UIDisplayState.DisplayStateCompleteWithActivation)
+                    {
+                        messageTypeElementId = SelfVoicingElementId.ProductInstallCompleteWithActivationText;
                     }
                     else if (m_displayState == UIDisplayState.DisplayStateError)
                     {
