@@ -146,6 +146,9 @@ namespace ManagedSetupUI
                 m_uiDispatcher = null;
             }
 
+            AppDomain.CurrentDomain.UnhandledException -=
+                new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+
             m_isInitialized = false;
         }
         #endregion

@@ -607,17 +607,21 @@ namespace ManagedSetupUI
         /// </summary>
         void CloseSplashScreen()
         {
-            EventWaitHandle minDisplayTimeEvent = new EventWaitHandle(
+            using (EventWaitHandle minDisplayTimeEvent = new EventWaitHandle(
                 true,
                 EventResetMode.ManualReset,
-                "SetupSplashScreenMinDisplayTimeEvent");
-            minDisplayTimeEvent.WaitOne(5000);
+                "SetupSplashScreenMinDisplayTimeEvent"))
+            {
+                minDisplayTimeEvent.WaitOne(5000);
+            }
 
-            EventWaitHandle closeEvent = new EventWaitHandle(
+            using (EventWaitHandle closeEvent = new EventWaitHandle(
                 true,
                 EventResetMode.ManualReset,
-                "SetupSplashScreenCloseEvent");
-            closeEvent.Set();
+                "SetupSplashScreenCloseEvent"))
+            {
+                closeEvent.Set();
+            }
         }
 
         /// <summary>

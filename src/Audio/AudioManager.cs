@@ -70,7 +70,11 @@ namespace ManagedSetupUI.Audio
                 //Initialize the ProgressTickManager
                 m_progressTickManager = new ProgressTickManager();
 
-                //Initializes a SpeechSynthesizer
+                //Initializes a SpeechSynthesizer, releasing one left by an earlier Initialize
+                if (m_synthesizer != null)
+                {
+                    m_synthesizer.Dispose();
+                }
                 m_synthesizer = new SpeechSynthesizer();
 
                 //Make sure audio plays through the default audio device.  It seems we see a lot of cases of people having
@@ -123,7 +127,13 @@ namespace ManagedSetupUI.Audio
             m_selfVoicingManager.Uninitialize();
 
             m_mtaInterfaceQueueLogging = null;
-            // The synthesizer is not released here; only Dispose frees it.
+
+            // Release the synthesizer; Dispose and a later Initialize find it null.
+            if (m_synthesizer != null)
+            {
+                m_synthesizer.Dispose();
+                m_synthesizer = null;
+            }
             m_isInitialized = false;
         }
 
@@ -150,6 +160,7 @@ namespace ManagedSetupUI.Audio
             }
 
             //StopAllAudio
+            m_isPlayingProgressTicks = false;
             m_progressTickManager.StopPlayingProgressTicks();
             StopPlayingAllSAPIAudio();
         }

@@ -76,6 +76,10 @@ namespace ManagedSetupUI.Audio
                 // catch below then leaves the manager uninitialized.
                 this.m_audioFilePath = Path.Combine(audioFileDirectory, ProgressTickAudioFileName);
                 this.m_lock = new object();
+                if (this.m_exitThreadEvent != null)
+                {
+                    this.m_exitThreadEvent.Dispose();
+                }
                 this.m_exitThreadEvent = new AutoResetEvent(false);
             }
             catch (System.Exception e)
@@ -114,7 +118,11 @@ namespace ManagedSetupUI.Audio
 
             this.m_audioFilePath = string.Empty;
             this.m_lock = null;
-            this.m_exitThreadEvent = null;
+            if (this.m_exitThreadEvent != null)
+            {
+                this.m_exitThreadEvent.Dispose();
+                this.m_exitThreadEvent = null;
+            }
 
             // Release callback interfaces
             if (this.m_mtaInterfaceQueueLogging != null)
@@ -194,7 +202,12 @@ namespace ManagedSetupUI.Audio
                     this.m_exitThreadEvent.Set();
                     // The join waits at most 5000 ms. If the thread has not ended by then, the
                     // field is still cleared below and a later Begin may start a second thread.
-                    this.m_thread.Join(5000);
+                    if (this.m_thread.Join(5000))
+                    {
+                        // A thread that had already ended (e.g. the file failed to load) left the
+                        // signal set; clear it so the next thread does not stop after one tick.
+                        this.m_exitThreadEvent.Reset();
+                    }
                 }
                 catch (System.Exception e)
                 {
@@ -241,7 +254,7 @@ namespace ManagedSetupUI.Audio
                 WaitHandle[] waitObjects = new WaitHandle[] { this.m_exitThreadEvent };
                 bool exitMyThread = false;
 
-                SoundPlayer player = new SoundPlayer();
+                using SoundPlayer player = new SoundPlayer();
                 // The path is read once at thread start, so a later SetAudioFileDirectory affects
                 // only the next thread; it stops the current one first.
                 player.SoundLocation = this.m_audioFilePath;

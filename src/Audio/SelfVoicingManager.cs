@@ -601,8 +601,8 @@ namespace ManagedSetupUI.Audio
         }
 
         /// <summary>
-        /// nextJobHandled is true only when a completion event is expected, or when the synthesizer
-        /// is missing, which also drops this job silently.
+        /// nextJobHandled is true only when a completion event is expected. A missing synthesizer
+        /// drops this job silently and leaves it false, so the queue moves on.
         /// </summary>
         private void PlayText(string textToSpeak, out bool nextJobHandled)
         {
@@ -616,7 +616,6 @@ namespace ManagedSetupUI.Audio
                     //SpeechSynthesizer didnot initialized successfully. Ignoring this job
                     if(m_speechSynthesizer == null)
                     {
-                        nextJobHandled = true;
                         return;
                     }
                     lock (m_lock)
@@ -771,8 +770,8 @@ namespace ManagedSetupUI.Audio
         }
 
         /// <summary>
-        /// Only logs the failure. No end event follows a failure, so m_isSpeaking stays set and the
-        /// queue is not advanced from here.
+        /// Logs the failure. No end event follows a failure, so it is handled as the end of the
+        /// clip: m_isSpeaking is cleared and the queue is advanced.
         /// </summary>
         private void AudioPlayerMediaFailed(object sender, ExceptionEventArgs e)
         {
@@ -790,6 +789,8 @@ namespace ManagedSetupUI.Audio
             catch (Exception)
             {
             }
+
+            this.AudioPlayerMediaEnded(sender, e);
         }
 
         /// <summary>

@@ -281,7 +281,9 @@ namespace ManagedSetupUI.Dialogs
             }
             else
             {
-                if (m_isMulitSelect)
+                // Not when English is already in the list, as when SetSelectedLanguages put the
+                // default back because nothing else was selected.
+                if (m_isMulitSelect && !SelectedLanguages.Exists(language => string.Compare(language.TLA, USEnglishTLA, true) == 0))
                 {
                     // MSI localization needs to know that English is also installed.
                     Language english = new Language();

@@ -23,7 +23,7 @@ namespace ManagedSetupUI.Dialogs
 
             m_audioManager = audioManager;
             // The window subscribes to the manager's state changes, so the manager holds a
-            // reference to it through this handler.
+            // reference to it through this handler until the window is closed.
             m_audioManager.SelfVoicingShouldSpeakStateChangedEvent += this.OnSelfVoicingShouldSpeakStateChanged;
         }          
 
@@ -103,6 +103,7 @@ namespace ManagedSetupUI.Dialogs
         {
             // Cleared so late focus events arriving after close do not queue speech.
             m_isDialogTextHandled = false;
+            m_audioManager.SelfVoicingShouldSpeakStateChangedEvent -= this.OnSelfVoicingShouldSpeakStateChanged;
         }
 
         private void SelfVoicingWindow_KeyDown(object sender, KeyEventArgs e)

@@ -141,6 +141,10 @@ namespace ManagedSetupUI.Dialogs
 
 			UninstallOptionsSection.RemoveSharedCheckbox.IsChecked = removeShared;
 
+			bool removeUserSettings = false;
+			m_givenData.GetRemoveUserSettings(ref removeUserSettings);
+			UninstallOptionsSection.RemoveUserSettingsCheckbox.IsChecked = removeUserSettings;
+
             // Events to trigger cues for the choice.
 			UninstallOptionsSection.RemoveSharedCheckboxStateChangedEvent += CheckboxStateChangedEvent;
             UninstallOptionsSection.RemoveSharedCheckbox.GotKeyboardFocus += HandleControlSelfVoicingOnKeyboardFocus;
@@ -151,8 +155,8 @@ namespace ManagedSetupUI.Dialogs
             UninstallOptionsSection.RemoveUserSettingsCheckbox.GotKeyboardFocus += HandleControlSelfVoicingOnKeyboardFocus;
             UninstallOptionsSection.RemoveUserSettingsCheckbox.LostKeyboardFocus += HandleControlSelfVoicingOnLostKeyboardFocus;
 
-            // When the user settings option is hidden, its checkbox keeps its initial value, which
-            // is still sent when setup starts.
+            // When the user settings option is hidden, its checkbox keeps the value loaded from the
+            // given data, which is still sent when setup starts.
             if (!shouldDisplayRemoveUserSettingsOption)
 			{
 				UninstallOptionsSection.RemoveUserSettingsCheckboxText.Visibility = Visibility.Collapsed;

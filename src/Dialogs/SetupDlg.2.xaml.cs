@@ -119,6 +119,9 @@ namespace ManagedSetupUI.Dialogs
             var dataRemoveShared = false;
             m_givenData.GetRemoveShared(ref dataRemoveShared);
             UninstallOptionsSection.RemoveSharedCheckbox.IsChecked = dataRemoveShared;
+            var dataRemoveUserSettings = false;
+            m_givenData.GetRemoveUserSettings(ref dataRemoveUserSettings);
+            UninstallOptionsSection.RemoveUserSettingsCheckbox.IsChecked = dataRemoveUserSettings;
             UninstallOptionsSection.RemoveSharedCheckboxStateChangedEvent += CheckboxStateChangedEvent;
             UninstallOptionsSection.RemoveSharedCheckbox.GotKeyboardFocus += HandleControlSelfVoicingOnKeyboardFocus;
             UninstallOptionsSection.RemoveSharedCheckbox.LostKeyboardFocus += HandleControlSelfVoicingOnLostKeyboardFocus;

@@ -254,6 +254,10 @@ namespace ManagedSetupUI.Dialogs
             m_givenData.GetRemoveShared(ref removeShared);
             UninstallOptionsSection.RemoveSharedCheckbox.IsChecked = removeShared;
 
+            bool removeUserSettings = false;
+            m_givenData.GetRemoveUserSettings(ref removeUserSettings);
+            UninstallOptionsSection.RemoveUserSettingsCheckbox.IsChecked = removeUserSettings;
+
             // Hook up handlers for the Remove Shared uninstall options check box
             UninstallOptionsSection.RemoveSharedCheckboxStateChangedEvent += CheckboxStateChangedEvent;
             UninstallOptionsSection.RemoveSharedCheckbox.GotKeyboardFocus += HandleControlSelfVoicingOnKeyboardFocus;

@@ -33,8 +33,8 @@ namespace TTSUtil
                 return true; //current voice is in the requested Culture
             }
 
-            // Search order: exact culture, then a neutral culture with the same parent, then any
-            // culture with the same parent; the first tier with any voice wins.
+            // Search order: exact culture, then the neutral parent culture, then any culture with
+            // the same parent; the first tier with any voice wins.
             List<InstalledVoice> allVoices = new List<InstalledVoice>(speechSynthesizer.GetInstalledVoices());
 
             //voices are Culture-specific, so try to find an exact match first
@@ -47,11 +47,11 @@ namespace TTSUtil
 
             if (matchingVoices.Count == 0)
             {
-                //try to find a neutral language-specific voice for the same parent culture (e.g. Belgian Dutch vs Dutch)
+                //try to find a neutral language-specific voice that is the parent culture (e.g. Belgian Dutch vs Dutch)
                 matchingVoices = allVoices.FindAll(
                     delegate(InstalledVoice x)
                     {
-                        return x.VoiceInfo.Culture.Parent.Equals(culture.Parent) &&
+                        return x.VoiceInfo.Culture.Equals(culture.Parent) &&
                             x.VoiceInfo.Culture.IsNeutralCulture;
                     }
                 );
