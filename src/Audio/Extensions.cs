@@ -26,13 +26,13 @@ namespace ManagedSetupUI.Audio
         /// Gets an object field.
         /// </summary>
         /// <param name="instance">The parent object instance.</param>
-        /// <param name="propertyName">The name of the desired field.</param>
+        /// <param name="fieldName">The name of the desired field.</param>
         /// <returns>An object containing the value of the named field.</returns>
-        public static object GetField(this object instance, string propertyName)
+        public static object GetField(this object instance, string fieldName)
         {
             // Like GetProperty, this matches only non-public instance fields, so a missing or
             // public field returns null instead of raising an exception.
-            return instance?.GetType()?.GetField(propertyName, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(instance);
+            return instance?.GetType()?.GetField(fieldName, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(instance);
         }
 
         /// <summary>

@@ -69,8 +69,7 @@ namespace Localization.Xaml
             string context = null;
 
             // If this is specified, it is the canonical source to look use.
-            var serviceProvider2 = serviceProvider.GetService(typeof(IRootObjectProvider));
-            IRootObjectProvider rootObjectProvider = serviceProvider2 as IRootObjectProvider;
+            IRootObjectProvider rootObjectProvider = serviceProvider.GetService(typeof(IRootObjectProvider)) as IRootObjectProvider;
             string className = null;
             if (rootObjectProvider != null)
             {
