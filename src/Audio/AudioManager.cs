@@ -152,7 +152,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the StopAllAudio function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
@@ -188,7 +188,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the BeginPlayingProgressTicks function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
@@ -214,7 +214,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the StopPlayingProgressTicks function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
@@ -240,7 +240,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the SetAudioFileDirectory function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
@@ -293,7 +293,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the PlaySAPIAudio function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
@@ -326,7 +326,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the IsSAPITTSInstalled function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
@@ -360,7 +360,7 @@ namespace ManagedSetupUI.Audio
                     m_mtaInterfaceQueueLogging.LogError(
                         "AudioManager not initialized. Ignoring the StopPlayingAllSAPIAudio function call.");
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
 
