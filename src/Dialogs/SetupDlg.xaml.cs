@@ -1106,26 +1106,6 @@ namespace ManagedSetupUI.Dialogs
                 m_audioManager.StopPlayingProgressTicks();
             }
 
-            // Get the appropriate description string and self voicing id
-            SelfVoicingElementId messageTypeElementId = SelfVoicingElementId.Unknown;
-
-            switch (m_setupAction)
-            {
-                case StandardSetupAction.StandardSetupActionInstall:
-                    messageTypeElementId    = SelfVoicingElementId.ProductInstallDlgTitle;
-                    break;
-                case StandardSetupAction.StandardSetupActionRepair:
-                    messageTypeElementId    = SelfVoicingElementId.ProductRepairDlgTitle;
-                    break;
-                case StandardSetupAction.StandardSetupActionUninstall:
-                    messageTypeElementId    = SelfVoicingElementId.ProductUninstallDlgTitle;
-                    break;
-                case StandardSetupAction.StandardSetupActionLayout:
-                    messageTypeElementId    = SelfVoicingElementId.ProductLayoutDlgTitle;
-                    break;
-            }
-            
-            // messageTypeElementId remains Unknown for any action outside the four handled ones.
             MessageDlg messageDlg = new MessageDlg(Title, m_useLargeFont, m_mtaInterfaceQueue, m_audioManager);
 
             messageDlg.Owner = window;
